@@ -1,5 +1,5 @@
 using System;
-using Cart;
+using static QuaroLor.Cart;
 using System.Linq;
 using System.IO;
 

@@ -1,5 +1,4 @@
 using System;
-using Cart;
 using System.Windows;
 using System.Text.RegularExpressions;
 

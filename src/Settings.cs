@@ -5,11 +5,21 @@ namespace QuaroLor
 {
 	public class Settings
 	{
-		public enum Type {
-			STR,
-			DEC,
-			BIN,
-			HEX
+		public enum TYPE {
+			STRING,
+			INT,
+			BOOL,
+			WORD
+		}
+
+		/// <summary>
+		/// The kind Config gives a numeric setting; it becomes the setting's TYPE, so a GUI value is
+		/// an INT.
+		/// </summary>
+		public enum LIMIT {
+			GUI = TYPE.INT,
+			BOOL = TYPE.BOOL,
+			WORD = TYPE.WORD
 		}
 
 		/// <summary>
@@ -19,20 +29,20 @@ namespace QuaroLor
 		private static List<Settings> list;
 
 		public int data, init, limit;
-		public int type;
+		public TYPE type;
 
 		public string name, desc;
 		public string str_data, str_init;
 
 		public bool saveable;
 
-		public Settings(string _name,string _desc,int  _data,int _type,int _limit=0)
+		public Settings(string _name,string _desc,int  _data,LIMIT _type,int _limit=0)
 		{
 			name = _name;
 			desc = _desc;
 			data = _data;
 			init = _data;
-			type = _type;
+			type = (TYPE)_type;
 			limit = _limit;
 			saveable = true;
 
@@ -45,14 +55,14 @@ namespace QuaroLor
 			desc = _desc;
 			str_data = _data;
 			str_init = _data;
-			type = (int)Type.STR;
+			type = TYPE.STRING;
 
 			saveable = true;
 			listSetting();
 		}
 
 		/// <summary>
-		/// This constructor makes a non-saveable value. type is left at 0, which equals Type.STR.
+		/// This constructor makes a non-saveable value. type is left at 0, which equals TYPE.STRING.
 		/// </summary>
 		public Settings(string _name,int _data)
 		{
