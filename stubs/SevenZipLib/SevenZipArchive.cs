@@ -39,10 +39,12 @@ namespace SevenZipLib
 							continue;
 						var data = new MemoryStream();
 						reader.WriteEntryTo(data);
-						entries.Add(new ArchiveEntry(reader.Entry.Key, (ulong)reader.Entry.Size, s => data.WriteTo(s)));
+						// A gz that keeps no name of its own is named after the archive.
+						string name = reader.Entry.Key ?? Path.GetFileNameWithoutExtension(path);
+						entries.Add(new ArchiveEntry(name, (ulong)reader.Entry.Size, s => data.WriteTo(s)));
 					}
 				}
-			} catch (InvalidOperationException) {
+			} catch (InvalidFormatException) {
 				// A bz2 that holds no tar is one compressed stream with no name and no size of its own.
 				using (FileStream file = System.IO.File.OpenRead(path)) {
 					if (!BZip2Stream.IsBZip2(file))
