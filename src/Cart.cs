@@ -212,6 +212,7 @@
 
                     case Header.Type.SMS_ROM_GENERIC: case Header.Type.SMS_ROM_CODEMASTERS:
                     case Header.Type.SMS_ROM_KOREAN: case Header.Type.SMS_BIOS:
+                    case Header.Type.SMS_ROM_KOREAN_8K: case Header.Type.SMS_ROM_NO_BANK_SWITCHING:
                         this.loadSms();
                         break;
 

@@ -378,9 +378,9 @@ namespace QuaroLor {
 			// each mapper type pages through a different register address. The operand is skipped
 			// after a hit so its bytes are not rescanned as opcodes.
 			for (uint i = 0; i < Math.Min(32768, size); i++) {
-				if (buffer[i] == 0x32) { //ld (nnnn),a
-					// Reads i+1 and i+2 without a bound check, so an opcode byte in the last two
-					// bytes of a short image reads past the scanned range.
+				// The operand is read only where it lies inside the image, so an opcode byte in the
+				// last two bytes of a short image is not a write.
+				if (buffer[i] == 0x32 && i + 2 < size) { //ld (nnnn),a
 					uint value = ((uint)buffer[i + 2] << 8) | (uint)buffer[i + 1]; //LSB first
 					if (value == 0xFFFF) {
 						i = i + 2;
