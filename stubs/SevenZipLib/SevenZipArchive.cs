@@ -32,7 +32,8 @@ namespace SevenZipLib
 				return;
 			}
 			try {
-				// Forward only: every entry is read as it passes, so it can still be extracted later.
+				// Forward only: every entry is read as it passes, so it can still be extracted later and
+				// its size is what was read.
 				using (IReader reader = ReaderFactory.Open(path, new ReaderOptions())) {
 					while (reader.MoveToNextEntry()) {
 						if (reader.Entry.IsDirectory)
@@ -41,7 +42,7 @@ namespace SevenZipLib
 						reader.WriteEntryTo(data);
 						// A gz that keeps no name of its own is named after the archive.
 						string name = reader.Entry.Key ?? Path.GetFileNameWithoutExtension(path);
-						entries.Add(new ArchiveEntry(name, (ulong)reader.Entry.Size, s => data.WriteTo(s)));
+						entries.Add(new ArchiveEntry(name, (ulong)data.Length, s => data.WriteTo(s)));
 					}
 				}
 			} catch (InvalidFormatException) {
