@@ -158,10 +158,10 @@ namespace QuaroLor
                 deviceList[i].port = getInputDevicePort(id);
                 // Device names are read into a fresh 30-byte buffer, and the padding nulls are
                 // stripped. Encoding.Default is the system ANSI code page, not strict ASCII.
-                buffer = new byte[30];
-                getInputDeviceName(id, buffer);
+                byte[] name = new byte[30];
+                getInputDeviceName(id, name);
                 Encoding ascii = Encoding.Default;
-                deviceList[i].name = ascii.GetString(buffer).Replace("\0", string.Empty);
+                deviceList[i].name = ascii.GetString(name).Replace("\0", string.Empty);
             }
         }
 
