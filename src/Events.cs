@@ -32,10 +32,12 @@ namespace QuaroLor
 
 	    public void raise(Job job)
 	    {
-		// Waits while a fetch is in progress before setting the flag.
+		// Waits while a fetch is in progress before setting the flag; the lock keeps the write
+		// out of a fetch that starts meanwhile.
 		fetchEvent.WaitOne();
 		raiseEvent.Reset();
-		jobs[(int)job] = true;
+		lock (jobs)
+		    jobs[(int)job] = true;
 		raiseEvent.Set();
 	    }
 
@@ -47,6 +49,7 @@ namespace QuaroLor
 		{
 		raiseEvent.WaitOne();
 		fetchEvent.Reset();
+		lock (jobs)
 		foreach(var job in jobs)
 		{
 			if(isPending((Job)job.Key))

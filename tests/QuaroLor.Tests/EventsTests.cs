@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using QuaroLor;
 using Xunit;
 
@@ -25,6 +27,26 @@ namespace QuaroLor.Tests
 			Assert.Equal(Events.Job.UNLOAD, events.checkForUnfinishedJobs());
 			Assert.Equal(Events.Job.EXIT, events.checkForUnfinishedJobs());
 			Assert.Equal(Events.Job.NOTHING, events.checkForUnfinishedJobs());
+		}
+
+		[Fact]
+		public void RaisingWhileAnotherThreadPollsThrowsNowhere()
+		{
+			var events = new Events();
+			Exception error = null;
+			var raiser = new Thread(() => {
+				try {
+					for (int i = 0; i < 200000; i++)
+						events.raise(i % 2 == 0 ? Events.Job.POWER : Events.Job.SETTINGS);
+				} catch (Exception e) {
+					error = e;
+				}
+			});
+			raiser.Start();
+			while (raiser.IsAlive)
+				events.checkForUnfinishedJobs();
+			raiser.Join();
+			Assert.Null(error);
 		}
 	}
 }
