@@ -27,7 +27,8 @@ namespace QuaroLor
 		private Cart newCart;
 		public Language lang;
 		private volatile Thread emu;
-		private Events events;
+		// Built with the App, before the emulation thread, so a job raised at any time finds it.
+		private Events events = new Events();
 		private bool _pause;
 		private IntPtr wih_viewport,wih;
 
@@ -68,8 +69,6 @@ namespace QuaroLor
 					new Input(cfg,this,kvp.Key);
 				}
 
-				// The emulation thread creates its own Events object when run begins, so events
-				// exists only after run has started.
 				emu = new Thread(run);
 				emu.IsBackground = true;
 				emu.Start();
@@ -197,6 +196,11 @@ namespace QuaroLor
 
 		public void kill()
 		{
+			// Only run clears emu, so on the emulation thread kill is handed to the UI thread.
+			if (Thread.CurrentThread==emu) {
+				Current.Dispatcher.BeginInvoke(new Action(kill));
+				return;
+			}
 			raiseEvent(Events.Job.UNLOAD);
 			raiseEvent(Events.Job.EXIT);
 
@@ -288,7 +292,8 @@ namespace QuaroLor
 				mainwindow.getResolution(ref width, ref height);
 				if (!DLLCore.initVideo(_fs?mainHwndHandle:viewHwndHandle, width, height, cfg.get<bool>("video_vsync"), _fs)) {
 					showError(lang.get("d3d_error"));
-					kill();
+					// Queued, as the emulation thread waits for this Invoke and kill waits for it.
+					Current.Dispatcher.BeginInvoke(new Action(kill));
 				}
 				if (mainwindow.BackFromFullscreen()) {
 					mainwindow.resizeWindow();
@@ -361,8 +366,6 @@ namespace QuaroLor
 
 		public void run()
 		{
-			events = new Events();
-
 			// Each pass runs one core entry, or sleeps 1 ms when idle or paused so it does not
 			// spin, and then drains pending jobs.
 			do {
