@@ -667,7 +667,8 @@ namespace QuaroLor {
 		}
 
 		private bool checkBsxFlashCart() {
-			byte[] tmp = new byte[255];
+			// Only bytes 19 to 26 are read, so 27 are copied and a header near the image end fits.
+			byte[] tmp = new byte[27];
 			Buffer.BlockCopy(data, (int)index, tmp, 0, tmp.Count());
 			if (tmp[19] != 0x00 && tmp[19] != 0xFF) return false; //fixed value
 			if (tmp[20] != 0x00) return false; //fixed value

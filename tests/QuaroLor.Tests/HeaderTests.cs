@@ -56,5 +56,17 @@ namespace QuaroLor.Tests
 		{
 			Assert.Equal(Header.Type.SMS_ROM_NO_BANK_SWITCHING, detect(1, 0, 0, -1, 0x32).getType());
 		}
+
+		[Fact]
+		public void SmallestSnesLoRomIsReadAtItsHeader()
+		{
+			// 32 KB with the reset vector 0x8000 pointing at "sei", so only LoROM scores.
+			byte[] data = new byte[32768];
+			data[0] = 0x78;
+			data[0x7FFD] = 0x80;
+			var header = new Header((uint)data.Length, data);
+			header.detect(Cart._System.SNES);
+			Assert.Equal(Header.Type.SNES_LOROM, header.getType());
+		}
 	}
 }
