@@ -98,9 +98,9 @@ namespace QuaroLor
 			try {
 				using(SevenZipLib.SevenZipArchive archive = new SevenZipLib.SevenZipArchive(this.path)) {
 					foreach (SevenZipLib.ArchiveEntry entry in archive) {
-						// BZ2 takes every entry, so the last one wins and its Size is not checked
-						// here; the size check after extraction covers it.
-						if(this.type == Type.BZ2 || entry.Size > this.size && entry.Size <= MAX_FILE_SIZE + 512) {
+						// BZ2 takes every entry within the limit, so the last one wins; one that
+						// reports no size is measured by the size check after extraction.
+						if((this.type == Type.BZ2 || entry.Size > this.size) && entry.Size <= MAX_FILE_SIZE + 512) {
 							aechiveEntry = entry;
 							this.size = entry.Size;
 							this.uc_name = entry.FileName;
@@ -140,8 +140,12 @@ namespace QuaroLor
 			catch {
 				return;
 			}
-			this.fs.Write(data, 0, (int)size);
-			this.fs.Close();
+			try {
+				this.fs.Write(data, 0, (int)size);
+			}
+			finally {
+				this.fs.Close();
+			}
 		}
 		private Error open() {
 			try {

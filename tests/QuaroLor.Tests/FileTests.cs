@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using QuaroLor;
+using SharpCompress.Common;
+using SharpCompress.Writers;
 using Xunit;
 
 namespace QuaroLor.Tests
@@ -50,8 +52,13 @@ namespace QuaroLor.Tests
 			string[] paths = {
 				write("empty.sms", new byte[0]),
 				write("big.sms", new byte[QuaroLor.File.MAX_FILE_SIZE + 513]),
-				Path.Combine(dir, "missing.sms")
+				Path.Combine(dir, "missing.sms"),
+				Path.Combine(dir, "big.bz2")
 			};
+			// A bz2 that holds a tar reports the size of its oversized entry.
+			using (FileStream bz2 = System.IO.File.Create(paths[3]))
+			using (IWriter tar = WriterFactory.Open(bz2, ArchiveType.Tar, new WriterOptions(CompressionType.BZip2)))
+				tar.Write("big.sms", new MemoryStream(new byte[QuaroLor.File.MAX_FILE_SIZE + 513]));
 			foreach (string path in paths) {
 				var file = new QuaroLor.File(path);
 				Assert.Null(file.fetch());
