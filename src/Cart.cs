@@ -528,8 +528,8 @@
                 this.saveMemory(this.gcart.fn, "srm", this.sram);
                 this.saveMemory(this.gcart.fn, "rtc", this.rtc);
 
-                // Sufami Turbo (save carts)
-                this.saveMemory(this.gcart.slotAfn, "srm", this.slotAsram);
+                // Sufami Turbo (save carts); a BS-X slot A goes back to the BIOS's .psr it came from
+                this.saveMemory(this.gcart.slotAfn, this.gcart.header.getType() == Header.Type.SNES_BSXROM_BIOS ? "psr" : "srm", this.slotAsram);
                 this.saveMemory(this.gcart.slotBfn, "srm", this.slotBsram);
 
                 this.loaded = false;

@@ -56,8 +56,7 @@ namespace QuaroLor
         }
 
         /// <summary>
-        /// Slot B fields are hidden for both BSX types but never made visible again, so reusing one
-        /// window for a Sufami Turbo load after a BSX one leaves slot B hidden.
+        /// Slot B fields are hidden for both BSX types and shown again for a Sufami Turbo load.
         /// </summary>
         public void prepare(string fn, Type type)
         {
@@ -71,6 +70,9 @@ namespace QuaroLor
                 case Type.SUFAMI_TURBO:
                     Window.Title = "Sufami Turbo Cart Loader";
                     SlotBTxt.Text = "Slot B";
+                    SlotBTxt.Visibility = Visibility.Visible;
+                    SlotBBox.Visibility = Visibility.Visible;
+                    SlotBSelect.Visibility = Visibility.Visible;
                     break;
                 case Type.BSX:
                     Window.Title = "BSX Cart Loader";

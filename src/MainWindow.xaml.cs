@@ -844,6 +844,8 @@ namespace QuaroLor
 			if (loaderwindow == null)
 			{
 				loaderwindow = new LoaderWindow(this, app, lang, cfg);
+				// A window closed from its title bar can't be shown again, so it is dropped too.
+				loaderwindow.Closed += delegate { loaderwindow = null; };
 			}
 			loaderwindow.prepare(fn, type);
 			loaderwindow.Show();
@@ -853,8 +855,8 @@ namespace QuaroLor
 		{
 			if (loaderwindow != null)
 			{
-				loaderwindow.Hide();
-				// The loader window is hidden and the reference dropped, so the next openLoaderGui
+				loaderwindow.Close();
+				// The loader window is closed and the reference dropped, so the next openLoaderGui
 				// creates a new one.
 				loaderwindow = null;
 			}
