@@ -315,9 +315,9 @@ namespace QuaroLor
 					}
 					try
 					{
-						// The value is parsed as a signed 16-bit number, so "8000" reads as -32768
+						// The value is parsed as an unsigned 16-bit number, so "8000" reads as 32768
 						// and anything longer than four hex digits falls back to the default.
-						var value = Convert.ToInt16(data, 16);
+						var value = Convert.ToUInt16(data, 16);
 						return value;
 					}
 					catch
@@ -328,8 +328,8 @@ namespace QuaroLor
 					try
 					{
 						var value = Convert.ToInt32(data);
-						// Only the upper limit is checked here, so negative values pass.
-						if(value > setting.limit) break;
+						// Values below 0 or above the limit fall back to the default.
+						if(value > setting.limit || value < 0) break;
 						return value;
 					}
 					catch

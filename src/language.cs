@@ -42,7 +42,7 @@ namespace QuaroLor
             XmlElement root = doc.DocumentElement;
             foreach (XmlNode node in root.ChildNodes)
             {
-                if (node["id"].InnerText == key)
+                if (node["id"] != null && node["id"].InnerText == key)
                 {
                     return node["body"].InnerText;
                 }
