@@ -108,6 +108,7 @@ namespace QuaroLor
             {
                 Input.app.showError(Input.app.lang.get("din_error"));
                 Input.app.kill();
+                return;
             }
 
             // Devices must be read before transferCfgToCore, because that step walks deviceList
