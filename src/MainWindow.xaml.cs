@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -10,11 +11,11 @@ namespace QuaroLor
 {
 	public partial class MainWindow : Window
 	{
-		private const int WM_SYSCOMMAND = 274;
+		private const int WM_SYSCOMMAND = 0x0112;
 
-		private const int SC_SCREENSAVE = 61760;
+		private const int SC_SCREENSAVE = 0xF140;
 
-		private const int SC_MONITORPOWER = 61808;
+		private const int SC_MONITORPOWER = 0xF170;
 
 		private SettingsWindow settingswindow;
 
@@ -69,7 +70,7 @@ namespace QuaroLor
 			FromFullscreen = false;
 			// The window handle only exists once SourceInitialized fires, so the message hook is
 			// attached here rather than directly in the constructor.
-			SourceInitialized += delegate (object e, EventArgs s)
+			SourceInitialized += delegate (object sender, EventArgs e)
 			{
 				HwndSource hwndSource = (HwndSource)PresentationSource.FromVisual(this);
 				hwndSource.AddHook(Hook);
@@ -87,8 +88,8 @@ namespace QuaroLor
 			{
 				// The low four bits of the SC_* value in wParam are used by the system, so they
 				// are masked off with 0xFFF0 before comparing.
-				long num2 = (long)wParam & 65520;
-				if (num2 == SC_SCREENSAVE || num2 == SC_MONITORPOWER)
+				long command = (long)wParam & 0xFFF0;
+				if (command == SC_SCREENSAVE || command == SC_MONITORPOWER)
 				{
 					handled = true;
 				}
@@ -202,15 +203,15 @@ namespace QuaroLor
 
 		private void updateRegion()
 		{
-			int num = 0;
+			int index = 0;
 			foreach (MenuItem menuItem in region.Items)
 			{
 				menuItem.Icon = null;
-				if (cfg.get<int>("video_region") == num)
+				if (cfg.get<int>("video_region") == index)
 				{
 					checkItem(menuItem);
 				}
-				num++;
+				index++;
 			}
 		}
 
@@ -251,12 +252,12 @@ namespace QuaroLor
 		{
 			video_filter_hw_point.Icon = null;
 			video_filter_hw_linear.Icon = null;
-			int num = cfg.get<int>("video_filter_hw");
-			if (num == 0)
+			int filter = cfg.get<int>("video_filter_hw");
+			if (filter == 0)
 			{
 				checkItem(video_filter_hw_point);
 			}
-			else if (num == 1)
+			else if (filter == 1)
 			{
 				checkItem(video_filter_hw_linear);
 			}
@@ -277,12 +278,12 @@ namespace QuaroLor
 		{
 			video_filter_sw_normal.Icon = null;
 			video_filter_sw_ntsc.Icon = null;
-			int num = cfg.get<int>("video_filter_sw");
-			if (num == 0)
+			int filter = cfg.get<int>("video_filter_sw");
+			if (filter == 0)
 			{
 				checkItem(video_filter_sw_normal);
 			}
-			else if (num == 1)
+			else if (filter == 1)
 			{
 				checkItem(video_filter_sw_ntsc);
 			}
@@ -291,15 +292,15 @@ namespace QuaroLor
 
 		private void updateSpeed()
 		{
-			int num = 0;
+			int index = 0;
 			foreach (MenuItem menuItem in set_speed.Items)
 			{
 				menuItem.Icon = null;
-				if (cfg.get<int>("speed_select") == num)
+				if (cfg.get<int>("speed_select") == index)
 				{
 					checkItem(menuItem);
 				}
-				num++;
+				index++;
 			}
 			app.updateAudio();
 		}
@@ -313,12 +314,9 @@ namespace QuaroLor
 
 		private void generateSpeedList()
 		{
-			Settings[] speedList = cfg.getSpeedList();
-			Settings[] array = speedList;
-			MenuItem menuItem;
-			foreach (Settings settings in array)
+			foreach (Settings settings in cfg.getSpeedList())
 			{
-				menuItem = new MenuItem();
+				MenuItem menuItem = new MenuItem();
 				menuItem.Header = settings.data.ToString() + " %";
 				menuItem.Style = (FindResource("mitem") as Style);
 				menuItem.Click += setSpeed;
@@ -331,9 +329,8 @@ namespace QuaroLor
 			Settings[] windowList = cfg.getWindowList();
 			Settings[] fullscreenList = cfg.getFullscreenList();
 			resolution = new Resolution(this, cfg, windowList, fullscreenList);
-			Settings[] array = windowList;
 			MenuItem menuItem;
-			foreach (Settings settings in array)
+			foreach (Settings settings in windowList)
 			{
 				menuItem = new MenuItem();
 				menuItem.Header = settings.str_data;
@@ -341,48 +338,46 @@ namespace QuaroLor
 				menuItem.Click += setWindowResolution;
 				window_size.Items.Add(menuItem);
 			}
-			// Clear() below also removes the fullscreen toggle, so it is kept here and re-added
-			// last. The resolution items then keep indices 0 to n-1, matching the fullscreen list,
-			// and the toggle ends up at index n.
-			MenuItem menuItem2 = set_fullscreen;
+			// Clear() below also removes the fullscreen toggle, so it is re-added last. The
+			// resolution items then keep indices 0 to n-1, matching the fullscreen list, and the
+			// toggle ends up at index n.
 			fullscreen.Items.Clear();
-			array = fullscreenList;
-			foreach (Settings settings2 in array)
+			foreach (Settings settings in fullscreenList)
 			{
 				menuItem = new MenuItem();
-				menuItem.Header = settings2.str_data;
+				menuItem.Header = settings.str_data;
 				menuItem.Style = (FindResource("mitem") as Style);
 				menuItem.Click += setFullscreenResolution;
 				fullscreen.Items.Add(menuItem);
 			}
-			fullscreen.Items.Add(menuItem2);
+			fullscreen.Items.Add(set_fullscreen);
 		}
 
 		private void updateFullscreenResolution()
 		{
-			int num = 0;
+			int index = 0;
 			foreach (MenuItem menuItem in fullscreen.Items)
 			{
 				menuItem.Icon = null;
-				if (cfg.get<int>("video_mode_fullscreen") == num)
+				if (cfg.get<int>("video_mode_fullscreen") == index)
 				{
 					checkItem(menuItem);
 				}
-				num++;
+				index++;
 			}
 		}
 
 		private void updateWindowsResolution()
 		{
-			int num = 0;
+			int index = 0;
 			foreach (MenuItem menuItem in window_size.Items)
 			{
 				menuItem.Icon = null;
-				if (cfg.get<int>("video_mode_window") == num)
+				if (cfg.get<int>("video_mode_window") == index)
 				{
 					checkItem(menuItem);
 				}
-				num++;
+				index++;
 			}
 			// A window size chosen here is never a return from fullscreen, so the flag is reset
 			// before resizing.
@@ -459,10 +454,10 @@ namespace QuaroLor
 			cfg.toggle("fullscreen");
 			if (!cfg.get<bool>("fullscreen"))
 			{
-				base.WindowStyle = WindowStyle.SingleBorderWindow;
-				base.WindowState = WindowState.Normal;
+				WindowStyle = WindowStyle.SingleBorderWindow;
+				WindowState = WindowState.Normal;
 				_Menu.Visibility = Visibility.Visible;
-				base.Topmost = false;
+				Topmost = false;
 				Mouse.OverrideCursor = null;
 				// FromFullscreen tells callers, through BackFromFullscreen, that this windowed
 				// layout came from leaving fullscreen. A manual window resize resets it to false.
@@ -470,11 +465,11 @@ namespace QuaroLor
 			}
 			else
 			{
-				base.WindowStyle = WindowStyle.None;
+				WindowStyle = WindowStyle.None;
 				_Menu.Visibility = Visibility.Collapsed;
 				_Grid.Height = SystemParameters.FullPrimaryScreenHeight;
 				_Grid.Width = SystemParameters.FullPrimaryScreenWidth;
-				base.Topmost = true;
+				Topmost = true;
 				Mouse.OverrideCursor = Cursors.None;
 				FromFullscreen = false;
 			}
@@ -486,14 +481,14 @@ namespace QuaroLor
 			int width = 0;
 			int height = 0;
 			resolution.getResoltion(ref width, ref height);
-			double num = _Menu.BorderThickness.Top;
-			num += _Menu.BorderThickness.Bottom;
-			num += _Menu.Height;
-			double num2 = _Menu.BorderThickness.Left + _Menu.BorderThickness.Right;
+			double menuHeight = _Menu.BorderThickness.Top;
+			menuHeight += _Menu.BorderThickness.Bottom;
+			menuHeight += _Menu.Height;
+			double menuWidth = _Menu.BorderThickness.Left + _Menu.BorderThickness.Right;
 			// The grid height is the menu height plus its top and bottom borders plus the game
 			// height. For example, a menu of 22 with no borders and a 224-high game gives 246.
-			_Grid.Height = num + (double)height;
-			_Grid.Width = num2 + (double)width;
+			_Grid.Height = menuHeight + height;
+			_Grid.Width = menuWidth + width;
 			ControlHostElement.Height = height;
 			ControlHostElement.Width = width;
 		}
@@ -502,7 +497,7 @@ namespace QuaroLor
 		{
 			// Leaving the menu resumes emulation only if the window still has activation, so a
 			// deactivated window stays paused.
-			if (!base.IsActive)
+			if (!IsActive)
 			{
 				return;
 			}
@@ -538,7 +533,7 @@ namespace QuaroLor
 		/// </summary>
 		public void _StateChanged(object sender, EventArgs e)
 		{
-			switch (base.WindowState)
+			switch (WindowState)
 			{
 				case WindowState.Minimized:
 					pauseEmulation();
@@ -552,12 +547,10 @@ namespace QuaroLor
 		public int getDim(DimType dimtype)
 		{
 			int result = 0;
-			DimType dimType = dimtype;
-			switch (dimType)
+			switch (dimtype)
 			{
 				case DimType.WORK_AREA_WIDTH:
-					Rect workArea2 = SystemParameters.WorkArea;
-					result = (int)workArea2.Width;
+					result = (int)SystemParameters.WorkArea.Width;
 					break;
 				case DimType.WORK_AREA_HEIGHT:
 					result = (int)SystemParameters.WorkArea.Height;
@@ -588,15 +581,15 @@ namespace QuaroLor
 		{
 			// Centres the window in the work area. For example, a work area 1920 wide starting at
 			// 0 and a window 600 wide gives Left = 660.
-			base.Left = (SystemParameters.WorkArea.Width - base.ActualWidth) / 2.0 + SystemParameters.WorkArea.Left;
-			base.Top = (SystemParameters.WorkArea.Height - base.ActualHeight) / 2.0 + SystemParameters.WorkArea.Top;
+			Left = (SystemParameters.WorkArea.Width - ActualWidth) / 2.0 + SystemParameters.WorkArea.Left;
+			Top = (SystemParameters.WorkArea.Height - ActualHeight) / 2.0 + SystemParameters.WorkArea.Top;
 		}
 
 		private void generateRecentList()
 		{
 			// Clear() also removes the lock and clear items, so they are held here and appended
 			// again after the entries and the separator.
-			MenuItem[] array = new MenuItem[]
+			MenuItem[] kept = new MenuItem[]
 			{
 			lock_recent,
 			clear_recent
@@ -608,16 +601,15 @@ namespace QuaroLor
 				// the same list.
 				recent = new Recent(cfg.getRecentList());
 			}
-			string[] array2 = recent.getList();
+			string[] list = recent.getList();
 			// The list is written back to the config on every rebuild, which keeps the stored list
 			// in step with the menu.
-			cfg.setRecentList(array2);
-			string[] array3 = array2;
-			foreach (string text in array3)
+			cfg.setRecentList(list);
+			foreach (string text in list)
 			{
 				// Empty slots are skipped, so an empty list shows only the separator and the lock
 				// and clear items.
-				if (!(text == ""))
+				if (text != "")
 				{
 					MenuItem menuItem = new MenuItem();
 					menuItem.Header = text;
@@ -631,8 +623,7 @@ namespace QuaroLor
 				}
 			}
 			recent_roms.Items.Add(new Separator());
-			MenuItem[] array4 = array;
-			foreach (MenuItem newItem in array4)
+			foreach (MenuItem newItem in kept)
 			{
 				recent_roms.Items.Add(newItem);
 			}
@@ -683,23 +674,22 @@ namespace QuaroLor
 					openFileDialog.Filter = "GENESIS (.bin .smd .md .rar .zip .7z .gz .bz2 .arj .tar) | *.bin; *.smd; *.md; *.rar; *.zip; *.7z; *.gz; *.bz2; *.arj; *.tar|all (*.*) | *.*";
 					break;
 			}
-			bool? flag = false;
+			bool? result = false;
 			try
 			{
 				// If the first ShowDialog throws (for example because of the configured initial
 				// directory), it is retried once from the application directory. An exception from
 				// the retry is not caught.
-				flag = openFileDialog.ShowDialog();
+				result = openFileDialog.ShowDialog();
 			}
 			catch
 			{
 				openFileDialog.InitialDirectory = App.APP_DIR;
-				flag = openFileDialog.ShowDialog();
+				result = openFileDialog.ShowDialog();
 			}
-			bool? flag2 = flag;
 			// A ROM is loaded only when the dialog returned true. Cancel gives false and a closed
 			// dialog can give null.
-			if (flag2.GetValueOrDefault() && flag2.HasValue)
+			if (result == true)
 			{
 				loadRom(openFileDialog.FileName, unit);
 			}
@@ -712,23 +702,21 @@ namespace QuaroLor
 			// The header is expected to hold a system name from App.systemIdent and a path,
 			// separated by '|'. Both parts are trimmed before use. If the name matches no system,
 			// nothing is loaded.
-			string[] array = text.Split('|');
-			foreach (System.Collections.Generic.KeyValuePair<Cart._System, string> item in App.systemIdent)
+			string[] parts = text.Split('|');
+			foreach (KeyValuePair<Cart._System, string> item in App.systemIdent)
 			{
-				if (!(item.Value == array[0].Trim()))
+				if (item.Value != parts[0].Trim())
 				{
 					continue;
 				}
-				Cart._System unit = item.Key;
-				loadRom(array[1].Trim(), unit);
+				loadRom(parts[1].Trim(), item.Key);
 				break;
 			}
 		}
 
 		public void updateVisibillity(ItemVisibillity itemVisibillity)
 		{
-			ItemVisibillity itemVisibillity2 = itemVisibillity;
-			switch (itemVisibillity2)
+			switch (itemVisibillity)
 			{
 				// While a cart is loaded, the region cannot be changed and fullscreen becomes
 				// available. Unloading reverses both.
@@ -762,7 +750,7 @@ namespace QuaroLor
 
 		public void setTitle(string title)
 		{
-			base.Title = title;
+			Title = title;
 		}
 
 		/// <summary>
@@ -824,7 +812,7 @@ namespace QuaroLor
 
 		private void unloadCart(object sender, RoutedEventArgs e)
 		{
-			setTitle("QuaroLor 1.0 beta");
+			setTitle(App.APP_NAME);
 			updateVisibillity(ItemVisibillity.UNLOAD);
 			app.raiseEvent(Events.Job.UNLOAD);
 		}
