@@ -59,7 +59,7 @@ namespace QuaroLor
 					lang = new Language(LANGUAGE_FILE);
 					this.showWarning(lang.get("cfg_load"));
 				} else {
-					lang = new Language((string)cfg.get<string>("language_file"));
+					lang = new Language(cfg.get<string>("language_file"));
 				}
 
 				cart = new Cart(this,cfg,lang);

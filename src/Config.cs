@@ -178,8 +178,7 @@ namespace QuaroLor
 					{
 						if(setting.type != Settings.TYPE.STRING)
 						{
-							var value = string_to_int(setting, split_name[1]);
-							setting.data = value;
+							setting.data = string_to_int(setting, split_name[1]);
 							break;
 						}
 						else if(Resolution.isResolution(setting.str_init))
@@ -317,8 +316,7 @@ namespace QuaroLor
 					{
 						// The value is parsed as an unsigned 16-bit number, so "8000" reads as 32768
 						// and anything longer than four hex digits falls back to the default.
-						var value = Convert.ToUInt16(data, 16);
-						return value;
+						return Convert.ToUInt16(data, 16);
 					}
 					catch
 					{
@@ -411,7 +409,7 @@ namespace QuaroLor
 				new Settings("speed_4", "custom speed in %", 200, Settings.LIMIT.GUI, 500)
 			};
 	
-			new Settings("language_file", "setup a language file\nall language files must be stored in a folder named language, relative to the emu path", "english.xml");
+			new Settings("language_file", "setup a language file\nall language files must be stored in a folder named language, relative to the emu path", App.LANGUAGE_FILE);
 			if(App.isSystemInitialized(_System.SNES))
 			{
 				new Settings("snes_joypad_1_up", "Joypad1 up", 0, Settings.LIMIT.WORD, 0);

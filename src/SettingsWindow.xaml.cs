@@ -188,7 +188,7 @@ namespace QuaroLor {
 
         private void prepareLanguageBox() {
             OptionGuiLanguageList.Items.Clear();
-            String path = App.APP_DIR + "language/";
+            String path = App.APP_DIR + App.LANGUAGE_DIR;
             String[] arr = Directory.GetFiles(path, "*.xml");
             // With no language files the list stays empty and no language can be chosen here.
             if (arr.Count() == 0) {

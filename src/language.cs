@@ -23,10 +23,10 @@ namespace QuaroLor
 
         public void setLang(String xmlfile)
         {
-            this.langpath = App.APP_DIR + "language/" + xmlfile;
+            this.langpath = App.APP_DIR + App.LANGUAGE_DIR + xmlfile;
             // Only english.xml counts as the fallback language; failing to load it ends the retry
             // chain.
-            this.standardLang = xmlfile == "english.xml";
+            this.standardLang = xmlfile == App.LANGUAGE_FILE;
             // Clearing the document makes the next get reload from the new path.
             this.doc = null;
         }
@@ -67,7 +67,7 @@ namespace QuaroLor
                     throw (new System.Exception("Couldn't load language file, make sure your language files are in the folder: language/, relative to your application"));
 
                 MessageBox.Show("Couldn't load language file, try switching to standard language", "Warning");
-                setLang("english.xml");
+                setLang(App.LANGUAGE_FILE);
                 this.load();
 
             }
