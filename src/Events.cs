@@ -55,9 +55,8 @@ namespace QuaroLor
 			if(isPending((Job)job.Key))
 			{
 			    fetched((Job)job.Key);
-			    Job returning = (Job)job.Key;
 			    fetchEvent.Set();
-			    return returning;
+			    return (Job)job.Key;
 			}
 		}
 		fetchEvent.Set();

@@ -161,8 +161,7 @@ namespace QuaroLor
                 // stripped. Encoding.Default is the system ANSI code page, not strict ASCII.
                 byte[] name = new byte[30];
                 getInputDeviceName(id, name);
-                Encoding ascii = Encoding.Default;
-                deviceList[i].name = ascii.GetString(name).Replace("\0", string.Empty);
+                deviceList[i].name = Encoding.Default.GetString(name).Replace("\0", string.Empty);
             }
         }
 
@@ -228,8 +227,7 @@ namespace QuaroLor
             string[] entryArray;
 
             getInputDeviceObjectEntry(deviceId, iobjectId, buffer);
-            Encoding ascii = Encoding.Default;
-            string entry = ascii.GetString(buffer).Replace("\0", string.Empty);
+            string entry = Encoding.Default.GetString(buffer).Replace("\0", string.Empty);
             entryArray = entry.Split(new Char[] { '|' });
 
             return entryArray;
@@ -259,8 +257,7 @@ namespace QuaroLor
         private string getCfgIdent(Devices device, string button)
         {
             string portId = Convert.ToString((Int32)device.port);
-            String ident = (this.sysName + "_" + device.name + "_" + portId + "_" + button).ToLower();
-            return ident;
+            return (this.sysName + "_" + device.name + "_" + portId + "_" + button).ToLower();
         }
 
         public void prepare()

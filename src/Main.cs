@@ -250,7 +250,7 @@ namespace QuaroLor {
 
 			byte[] buffer = new byte[size];
 			//16KB blocks
-			uint blocks = (uint)size / blockSize;
+			uint blocks = size / blockSize;
 			for (uint k = 0; k < blocks; k++) {
 				blockOffset = k * blockSize;
 
@@ -276,7 +276,7 @@ namespace QuaroLor {
 		private bool isGenesis(byte[] buffer) {
 			//Genesis ROM identifier
 			byte[] name = new byte[16];
-			Buffer.BlockCopy(buffer, 0x100, name, 0, name.Count());
+			Buffer.BlockCopy(buffer, (int)Index.GENESIS_ROM, name, 0, name.Count());
 			string cart = Encoding.ASCII.GetString(name); // "SEGA GENESIS    " OR "SEGA MEGA DRIVE "
 
 			//Calculate checksum
@@ -489,7 +489,7 @@ namespace QuaroLor {
 				index = Index.SNES_LOROM;
 				// LoROM images of 0x401000 bytes or more are classed as extended LoROM.
 				if (size >= 0x401000) {
-					type = Type.SNES_EXLOROM;;
+					type = Type.SNES_EXLOROM;
 				} else {
 					type = Type.SNES_LOROM;
 				}
@@ -523,7 +523,7 @@ namespace QuaroLor {
 				return;
 			}
 
-			byte ramSizeID = (byte)data[(uint)index + (uint)Header_Snes.SRAM_SIZE];
+			byte ramSizeID = data[(uint)index + (uint)Header_Snes.SRAM_SIZE];
 			// The low 3 bits give SRAM as 1KB shifted by that value, 0 meaning none. Example: 3
 			// gives 1024 << 3 = 8KB.
 			this.sramSize = (uint)((ramSizeID & 7) != 0 ? (1 << 10) << (ramSizeID & 7) : 0);
